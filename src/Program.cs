@@ -1,0 +1,15 @@
+namespace SalesVizu
+    {
+#if WINDOWS || XBOX
+    static class Program
+        {
+        static void Main(string[] args)
+            {
+            using (Game1 game = new Game1())
+                {
+                LibMelradex.CrashCatcher(game);
+                }
+            }
+        }
+#endif
+    }

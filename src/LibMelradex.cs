@@ -18,25 +18,34 @@ namespace SalesVizu
             public MultiMonitorGraphicsDeviceManager(Game game, int monitorIndex) : base (game)
             {
                 MonitorIndex = monitorIndex;
-            }
-
-            protected override void OnPreparingDeviceSettings(Object sender, PreparingDeviceSettingsEventArgs args)
-            {
-                base.OnPreparingDeviceSettings(sender, args);
+                PreparingDeviceSettings += OnPreparingDeviceSettings;
             }
 
             /// <summary>
-            /// Drops every adapter whose device name lacks "DISPLAY" plus the monitor index before
-            /// the base ranking. Removals are collected first, because removing inside the indexed
-            /// loop would skip entries.
+            /// Ranks the adapters and takes the first one left; with none left, the host's choice
+            /// stays.
             /// </summary>
-            protected override void RankDevices(List<GraphicsDeviceInformation> foundDevices)
+            protected virtual void OnPreparingDeviceSettings(Object sender, PreparingDeviceSettingsEventArgs args)
+            {
+                List<GraphicsDeviceInformation> foundDevices = new List<GraphicsDeviceInformation>();
+                foreach (GraphicsAdapter adapter in GraphicsAdapter.Adapters)
+                    foundDevices.Add(new GraphicsDeviceInformation { Adapter = adapter });
+                RankDevices(foundDevices);
+                if (foundDevices.Count > 0)
+                    args.GraphicsDeviceInformation.Adapter = foundDevices[0].Adapter;
+            }
+
+            /// <summary>
+            /// Drops every adapter whose name lacks "DISPLAY" plus the monitor index. Removals are
+            /// collected first, because removing inside the indexed loop would skip entries.
+            /// </summary>
+            protected virtual void RankDevices(List<GraphicsDeviceInformation> foundDevices)
             {
                 List<GraphicsDeviceInformation> removeDevices = new List<GraphicsDeviceInformation>();
                 
                 for (int i = 0; i < foundDevices.Count; i++)
                 {
-                   if (! foundDevices[i].Adapter.DeviceName.Contains("DISPLAY" + MonitorIndex))
+                   if (! foundDevices[i].Adapter.Description.Contains("DISPLAY" + MonitorIndex))
                    {
                        removeDevices.Add(foundDevices[i]);
                    }
@@ -46,14 +55,12 @@ namespace SalesVizu
                 {
                     foundDevices.Remove(removeDevice);
                 }
-                
-                base.RankDevices(foundDevices);
             }
         }
 
         /// <summary>
         /// With no debugger attached, any exception leaving game.Run is written to
-        /// TMP\crashlog.txt, which is then opened with its associated program. With a debugger, Run
+        /// crashlog.txt in TMP, which is then opened with its associated program. With a debugger, Run
         /// is unguarded so it stops where the fault starts.
         /// </summary>
         public static void CrashCatcher(Microsoft.Xna.Framework.Game game)
@@ -68,7 +75,7 @@ namespace SalesVizu
                 catch (Exception ex)
                 {
                     string tempDir = System.Environment.GetEnvironmentVariable("TMP");
-                    string logFile = tempDir + "\\crashlog.txt";
+                    string logFile = tempDir + System.IO.Path.DirectorySeparatorChar + "crashlog.txt";
                     
                     // This replaces any earlier crash or settings note in the same file.
                     System.IO.StreamWriter log = new System.IO.StreamWriter(logFile);

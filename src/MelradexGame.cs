@@ -84,6 +84,16 @@ namespace SalesVizu
 			Instance.SpriteBatch.DrawString(font, text, pos, faceColor, 0, size, scale, SpriteEffects.None, 0);
 		}
 
+		/// <summary>
+		/// The outline width in pixels that each precision draws.
+		/// </summary>
+		public enum StringOutlinePrecision { ultraHigh = 1 }
+
+		public static void DrawStringOutlined(string text, SpriteFont font, Vector2 pos, Color faceColor, float scale, StringOutlinePrecision precision)
+		{
+			DrawStringOutlined(text, font, pos, faceColor, scale, (int)precision);
+		}
+
 		public static void DrawStringOutlinedNotCentered(string text, Vector2 pos, Color faceColor, float scale, int outlineWidth)
 		{
 			pos = new Vector2((int)pos.X, (int)pos.Y);

@@ -71,10 +71,10 @@ namespace SalesVizu
                 // Get temp dir name
                 var TMP = System.Environment.GetEnvironmentVariable("TMP");
 
-                var fileEUR = TMP + "\\rateUSDEUR.html";
+                var fileEUR = TMP + Path.DirectorySeparatorChar + "rateUSDEUR.html";
                 var urlEUR = "http://finance.yahoo.com/q/bc?s=USDEUR=X";
                 
-                var fileGBP = TMP + "\\rateUSDGBP.html";
+                var fileGBP = TMP + Path.DirectorySeparatorChar + "rateUSDGBP.html";
                 var urlGBP = "http://finance.yahoo.com/q/bc?s=USDGBP=X";
 
                 DollarsToEUR = FetchRate(urlEUR, fileEUR, "yfs_l10_usdeur");

@@ -21,19 +21,17 @@ namespace SalesVizu
 
         public Game1(): base(Settings.WidthPixels, aspect)
         {
-            // A bad settings file is reported by writing an explanatory note to TMP\crashlog.txt,
+            // A bad settings file is reported by writing an explanatory note to crashlog.txt in TMP,
             // opening it in notepad and exiting. This is the same file CrashCatcher writes, and
             // each write replaces the previous content.
             if (Settings.Success == false)
             {
                 string tempDir = System.Environment.GetEnvironmentVariable("TMP");
-                string errorFile = tempDir + "\\crashlog.txt";
+                string errorFile = tempDir + System.IO.Path.DirectorySeparatorChar + "crashlog.txt";
 
                 System.IO.StreamWriter err = new System.IO.StreamWriter(errorFile);
                 err.WriteLine("Error parsing settings file");
-                // Backslashes are stripped from fileName so that only the one separator added here
-                // joins it to userDir.
-                err.WriteLine(Settings.userDir == null ? "Error" : Settings.userDir + "\\" + Settings.fileName.Replace("\\", ""));
+                err.WriteLine(Settings.userDir == null ? "Error" : Settings.userDir + Settings.fileName);
                 err.WriteLine("");
                 err.WriteLine(Settings.ParseError);
                 err.WriteLine (

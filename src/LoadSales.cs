@@ -149,8 +149,7 @@ namespace SalesVizu
 			try{
 				foreach(string f in Enumerable.ToList<string>(S.Directory.EnumerateFiles(Settings.IncomingDir, pattern)))
 				{
-					string[] parts=f.Split('\\');
-					string destpath=Settings.DataDir + "\\" + parts[parts.Length-1];
+					string destpath=S.Path.Combine(Settings.DataDir, S.Path.GetFileName(f));
 					// Overwrites any file of the same name in the data folder, then removes the
 					// incoming copy.
 					S.File.Copy(f, destpath, true);
@@ -192,8 +191,7 @@ namespace SalesVizu
 
 		private static GameWithDate ParseFileName(string fileName)
 		{
-			string[] path=fileName.Split('\\');
-			string[] parts=path[path.Length-1].Split('_');
+			string[] parts=S.Path.GetFileName(fileName).Split('_');
 			GameWithDate ret=new GameWithDate();
 			ret.GameName = parts[0];
 			ret.Month = int.Parse(parts[1]);

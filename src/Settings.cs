@@ -7,7 +7,7 @@ namespace SalesVizu
 {
     public class Settings
     {
-        public static readonly String fileName = "\\SalesVizuSettings.txt";
+        public static readonly String fileName = Path.DirectorySeparatorChar + "SalesVizuSettings.txt";
 
         public static String userDir = null;
         public static String ParseError = "";

@@ -18,15 +18,15 @@ namespace SalesVizu
         public static void Load()
         {
             // Find some useful measurements
-            string longest = "";
+            string longest = "<00> ";   // Every label starts with its number
             for (int i = 0 ; i < Data.MaxGameNameLength ; i++)
                 longest += "X" ;
 
             Point boundingBox = Utils.Vec2ToPoint(MelradexGame.Instance.Font.MeasureString(longest)) ;
-            boundingBox.X *= 6 ;      // Make them wider than the longest stringtoberequired and allow enough space for the colored dot
-            // Integer scaling to six sevenths of the measured width. Example: 350 pixels becomes
-            // 300.
-            boundingBox.X /= 7 ;
+            boundingBox.X *= 7 ;      // Make them wider than the longest stringtoberequired and allow enough space for the colored dot
+            // Integer scaling to seven sixths of the measured width. Example: 300 pixels becomes
+            // 350.
+            boundingBox.X /= 6 ;
 
             int runningHeight = 15;
 

@@ -1,0 +1,64 @@
+using System;
+using System.IO;
+using System.Threading;
+using Xunit;
+
+namespace SalesVizu.Tests
+{
+    /// <summary>
+    /// The program keeps its state in statics, so it runs once for the whole test run, as
+    /// Program.Main runs it, on reports of its own in a temporary folder.
+    /// </summary>
+    public class ProgramFixture
+    {
+        public readonly string Root, DataDir, IncomingDir;
+
+        public ProgramFixture()
+        {
+            Root = Directory.CreateTempSubdirectory("SalesVizu").FullName;
+            DataDir = Directory.CreateDirectory(Path.Combine(Root, "data")).FullName;
+            IncomingDir = Directory.CreateDirectory(Path.Combine(Root, "incoming")).FullName;
+
+            // On 1/31 Germany has two trial rows: the smaller count becomes sales at 80 MSP.
+            Report(DataDir, "Zeta_01_2012", "1/30/2012,United States,0,10", "1/30/2012,United States,80,2",
+                "1/31/2012,Germany,0,4", "1/31/2012,Germany,0,1", "1/31/2012,United Kingdom,240,1");
+            Report(DataDir, "Zeta_02_2012", "2/1/2012,United States,0,6", "2/1/2012,United States,80,3");
+            Report(DataDir, "Alpha_02_2012", "2/1/2012,France,0,5", "2/1/2012,France,400,1", "2/2/2012,United States,0,8");
+            Report(DataDir, "Alpha_10_2012", "10/1/2012,Canada,400,2");
+            string[] march = new string[16];
+            for (int d = 5; d <= 12; d++)
+            {
+                march[2 * (d - 5)] = "3/" + d + "/2012,Japan,0,2";
+                march[2 * (d - 5) + 1] = "3/" + d + "/2012,Japan,400,1";
+            }
+            Report(IncomingDir, "Alpha_03_2012", march);
+
+            File.WriteAllText(Path.Combine(Root, "SalesVizuSettings.txt"),
+                "Width=1600\nDataDir=" + DataDir + "\nIncomingDir=" + IncomingDir + "\n");
+            Environment.SetEnvironmentVariable("APPDATA", Root);
+            Environment.SetEnvironmentVariable("TMP", Root);
+
+            new Thread(() => typeof(Game1).Assembly.EntryPoint.Invoke(null, new object[] { new string[0] })) { IsBackground = true }.Start();
+            WaitForRebuild();
+        }
+
+        /// <summary>
+        /// Writes a report in the downloaded form: a header, then quoted rows.
+        /// </summary>
+        static void Report(string dir, string name, params string[] rows)
+        {
+            string text = "\"Date\",\"Country\",\"Price\",\"Quantity\"\n";
+            foreach (string row in rows)
+                text += "\"" + row.Replace(",", "\",\"") + "\"\n";
+            File.WriteAllText(Path.Combine(dir, name + ".csv"), text);
+        }
+
+        public static void WaitForRebuild()
+        {
+            Assert.True(SpinWait.SpinUntil(() => Totals.DataChangeFrame >= 0 && !LoadSales.Rebuilding, 60000));
+        }
+    }
+
+    [CollectionDefinition("Program")]
+    public class ProgramCollection : ICollectionFixture<ProgramFixture> { }
+}

@@ -90,6 +90,7 @@ namespace SalesVizu
                     // open crash file
                     Process p = new Process();
                     p.StartInfo.FileName = logFile;
+                    p.StartInfo.UseShellExecute = true;
                     p.Start();
 
                     // ping debugger

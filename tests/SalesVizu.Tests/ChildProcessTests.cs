@@ -11,7 +11,7 @@ namespace SalesVizu.Tests
     /// </summary>
     public class ChildProcessTests
     {
-        static string Stubs
+        public static string Stubs
         {
             get
             {

@@ -1,5 +1,8 @@
 using System;
+using System.Diagnostics;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using System.Threading;
 using Xunit;
 
@@ -7,11 +10,13 @@ namespace SalesVizu.Tests
 {
     /// <summary>
     /// The program keeps its state in statics, so it runs once for the whole test run, as
-    /// Program.Main runs it, on reports of its own in a temporary folder.
+    /// Program.Main runs it, on reports of its own in a temporary folder, with Debian's wget
+    /// reaching the finance page stand-in of stubs/ through http_proxy.
     /// </summary>
-    public class ProgramFixture
+    public class ProgramFixture : IDisposable
     {
         public readonly string Root, DataDir, IncomingDir;
+        readonly Process financePage;
 
         public ProgramFixture()
         {
@@ -34,9 +39,19 @@ namespace SalesVizu.Tests
             Report(IncomingDir, "Alpha_03_2012", march);
 
             File.WriteAllText(Path.Combine(Root, "SalesVizuSettings.txt"),
-                "Width=1600\nDataDir=" + DataDir + "\nIncomingDir=" + IncomingDir + "\n");
+                "Width=1600\nDataDir=" + DataDir + "\nIncomingDir=" + IncomingDir + "\nWget=wget\n");
             Environment.SetEnvironmentVariable("APPDATA", Root);
             Environment.SetEnvironmentVariable("TMP", Root);
+
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            financePage = Process.Start(new ProcessStartInfo("python3", Path.Combine(ChildProcessTests.Stubs, "finance.py") + " " + port) { RedirectStandardError = true });
+            financePage.ErrorDataReceived += (sender, line) => { };
+            financePage.BeginErrorReadLine();
+            Assert.True(SpinWait.SpinUntil(() => { try { new TcpClient("127.0.0.1", port).Dispose(); return true; } catch (SocketException) { return false; } }, 10000));
+            Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:" + port);
 
             new Thread(() => typeof(Game1).Assembly.EntryPoint.Invoke(null, new object[] { new string[0] })) { IsBackground = true }.Start();
             WaitForRebuild();
@@ -51,6 +66,11 @@ namespace SalesVizu.Tests
             foreach (string row in rows)
                 text += "\"" + row.Replace(",", "\",\"") + "\"\n";
             File.WriteAllText(Path.Combine(dir, name + ".csv"), text);
+        }
+
+        public void Dispose()
+        {
+            financePage.Kill();
         }
 
         public static void WaitForRebuild()

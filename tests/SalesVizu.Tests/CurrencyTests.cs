@@ -1,0 +1,35 @@
+using System.Threading;
+using Xunit;
+
+namespace SalesVizu.Tests
+{
+    [Collection("Program")]
+    public class CurrencyTests
+    {
+        static Button<string> Button(Buttons.Code code) { return Buttons.AllStringButtons.Find(b => b.code == code); }
+
+        [Fact]
+        public void FetchedRatesShowTheCurrencyButtonsAndTheEuroButtonConvertsValues()
+        {
+            Assert.True(SpinWait.SpinUntil(() => Button(Buttons.Code.CurrencyPounds).rect.X > 0 && Button(Buttons.Code.CurrencyEuros).rect.X > 0, 30000));
+            Assert.Equal(0.7333f, Currency.DollarsToEUR);
+            Assert.Equal(0.6505f, Currency.DollarsToGBP);
+
+            var euro = Button(Buttons.Code.CurrencyEuros).rect.Center;
+            Buttons.HandleInput(euro.X, euro.Y, Buttons.PressOrRelease.Release);
+            ProgramFixture.WaitForRebuild();
+            Assert.Equal("€", Currency.Symbol);
+            Assert.Equal(0.008470013f * 0.7333f, Currency.MSP2Currency);
+            Buttons.Callback(Buttons.Code.CurrencyDollars);
+            ProgramFixture.WaitForRebuild();
+
+            // Without a rate its button hides again, and dollars with it when no rate is left.
+            float eur = Currency.DollarsToEUR, gbp = Currency.DollarsToGBP;
+            Currency.DollarsToEUR = Currency.DollarsToGBP = 0;
+            Assert.True(SpinWait.SpinUntil(() => Button(Buttons.Code.CurrencyDollars).rect.X < 0 && Button(Buttons.Code.CurrencyEuros).rect.X < 0, 10000));
+            Currency.DollarsToEUR = eur;
+            Currency.DollarsToGBP = gbp;
+            Assert.True(SpinWait.SpinUntil(() => Button(Buttons.Code.CurrencyDollars).rect.X > 0, 10000));
+        }
+    }
+}

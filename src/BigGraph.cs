@@ -159,8 +159,8 @@ namespace SalesVizu
                     ys.Add(top);
                 }
                 // When top is a single division, as with maxY 1050, steps drop to a tenth so lines
-                // 100 to 900 are drawn.
-                if (top / ydiv == 1)
+                // 100 to 900 are drawn; a maxY of 1 has no tenth to drop to.
+                if (top / ydiv == 1 && ydiv > 1)
                     ydiv /= 10;
                 for (int i = (top / ydiv)-1; i > 0; i --)
                 {

@@ -42,6 +42,7 @@ namespace SalesVizu.Tests
                 "Width=1600\nDataDir=" + DataDir + "\nIncomingDir=" + IncomingDir + "\nWget=wget\n");
             Environment.SetEnvironmentVariable("APPDATA", Root);
             Environment.SetEnvironmentVariable("TMP", Root);
+            Environment.SetEnvironmentVariable("PATH", ChildProcessTests.Stubs + ":" + Environment.GetEnvironmentVariable("PATH"));
 
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();

@@ -41,7 +41,9 @@ namespace SalesVizu.Tests
             whileRunning?.Invoke(p);
             Assert.True(p.WaitForExit(60000), "the program did not end by itself");
             string log = Path.Combine(dir, "crashlog.txt");
-            return (shown.Result, File.Exists(log) ? File.ReadAllText(log) : null);
+            log = File.Exists(log) ? File.ReadAllText(log) : null;
+            Directory.Delete(dir, true);
+            return (shown.Result, log);
         }
 
         [Theory]

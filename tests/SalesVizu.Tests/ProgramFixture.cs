@@ -72,6 +72,7 @@ namespace SalesVizu.Tests
         public void Dispose()
         {
             financePage.Kill();
+            Directory.Delete(Root, true);
         }
 
         public static void WaitForRebuild()

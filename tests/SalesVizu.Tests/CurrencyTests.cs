@@ -1,13 +1,12 @@
 using System.Threading;
 using Xunit;
+using static SalesVizu.Tests.ProgramFixture;
 
 namespace SalesVizu.Tests
 {
     [Collection("Program")]
     public class CurrencyTests
     {
-        static Button<string> Button(Buttons.Code code) { return Buttons.AllStringButtons.Find(b => b.code == code); }
-
         [Fact]
         public void FetchedRatesShowTheCurrencyButtonsAndTheEuroButtonConvertsValues()
         {
@@ -15,13 +14,11 @@ namespace SalesVizu.Tests
             Assert.Equal(0.7333f, Currency.DollarsToEUR);
             Assert.Equal(0.6505f, Currency.DollarsToGBP);
 
-            var euro = Button(Buttons.Code.CurrencyEuros).rect.Center;
-            Buttons.HandleInput(euro.X, euro.Y, Buttons.PressOrRelease.Release);
-            ProgramFixture.WaitForRebuild();
+            Click(Button(Buttons.Code.CurrencyEuros));
             Assert.Equal("€", Currency.Symbol);
             Assert.Equal(0.008470013f * 0.7333f, Currency.MSP2Currency);
             Buttons.Callback(Buttons.Code.CurrencyDollars);
-            ProgramFixture.WaitForRebuild();
+            WaitForRebuild();
 
             // Without a rate its button hides again, and dollars with it when no rate is left.
             float eur = Currency.DollarsToEUR, gbp = Currency.DollarsToGBP;

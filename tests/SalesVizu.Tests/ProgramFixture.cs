@@ -49,7 +49,6 @@ namespace SalesVizu.Tests
             int port = ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
             financePage = Process.Start(new ProcessStartInfo("python3", Path.Combine(ChildProcessTests.Stubs, "finance.py") + " " + port) { RedirectStandardError = true });
-            financePage.ErrorDataReceived += (sender, line) => { };
             financePage.BeginErrorReadLine();
             Assert.True(SpinWait.SpinUntil(() => { try { new TcpClient("127.0.0.1", port).Dispose(); return true; } catch (SocketException) { return false; } }, 10000));
             Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:" + port);
@@ -78,6 +77,18 @@ namespace SalesVizu.Tests
         public static void WaitForRebuild()
         {
             Assert.True(SpinWait.SpinUntil(() => Totals.DataChangeFrame >= 0 && !LoadSales.Rebuilding, 60000));
+        }
+
+        public static Button<string> Button(Buttons.Code code) { return Buttons.AllStringButtons.Find(b => b.code == code); }
+
+        /// <summary>
+        /// Releases the mouse at the button's centre, as Game1.Update passes a click on, and waits
+        /// for the rebuild it starts.
+        /// </summary>
+        public static void Click<T>(Button<T> button)
+        {
+            Buttons.HandleInput(button.rect.Center.X, button.rect.Center.Y, Buttons.PressOrRelease.Release);
+            WaitForRebuild();
         }
     }
 

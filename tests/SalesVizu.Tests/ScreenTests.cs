@@ -2,6 +2,7 @@ using System.Linq;
 using System.Reflection;
 using Microsoft.Xna.Framework;
 using Xunit;
+using static SalesVizu.Tests.ProgramFixture;
 
 namespace SalesVizu.Tests
 {
@@ -12,14 +13,6 @@ namespace SalesVizu.Tests
     [Collection("Program")]
     public class ScreenTests
     {
-        static void Click<T>(Button<T> button, Buttons.PressOrRelease pressOrRelease = Buttons.PressOrRelease.Release)
-        {
-            Buttons.HandleInput(button.rect.Center.X, button.rect.Center.Y, pressOrRelease);
-            ProgramFixture.WaitForRebuild();
-        }
-
-        static Button<string> Button(Buttons.Code code) { return Buttons.AllStringButtons.Find(b => b.code == code); }
-
         static string[] Dates { get { return Totals.AllDatesForTimeScale.Select(d => d.Month + "/" + d.Day).ToArray(); } }
 
         [Fact]
@@ -35,7 +28,7 @@ namespace SalesVizu.Tests
             Assert.Equal(Color.Transparent, zeta.LabelColor);
 
             Buttons.HandleRightClick(zeta.rect.Center.X, zeta.rect.Center.Y);
-            ProgramFixture.WaitForRebuild();
+            WaitForRebuild();
             Assert.Equal(new[] { true, false }, Games.Selected);
             Assert.Equal(new[] { "1/30", "1/31", "2/1" }, Dates);
 

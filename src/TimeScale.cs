@@ -305,9 +305,8 @@ namespace SalesVizu
 
         static int EarliestDateAfter(int start)
             {
-            // Throws when no date before the last one holds a selected game.
-            for (int d = Math.Max(0, start); d < LoadSales.AllDates.Count - 1; d++)
-                // Not Allowing LoadSales.AllDates.Count-1, because with a 7-day period it might be a period of 6 blank days.
+            // Throws when no date from start on holds a selected game.
+            for (int d = Math.Max(0, start); d < LoadSales.AllDates.Count; d++)
                 if (LoadSales.AllDates[d].ContainsAnySelectedGame)
                     return d;
             throw new Exception();

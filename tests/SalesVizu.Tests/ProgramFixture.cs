@@ -28,6 +28,7 @@ namespace SalesVizu.Tests
             Report(DataDir, "Zeta_01_2012", "1/30/2012,United States,0,10", "1/30/2012,United States,80,2",
                 "1/31/2012,Germany,0,4", "1/31/2012,Germany,0,1", "1/31/2012,United Kingdom,240,1");
             Report(DataDir, "Zeta_02_2012", "2/1/2012,United States,0,6", "2/1/2012,United States,80,3");
+            Report(DataDir, "Zeta_10_2012", "10/1/2012,Canada,0,1");
             Report(DataDir, "Alpha_02_2012", "2/1/2012,France,0,5", "2/1/2012,France,400,1", "2/2/2012,United States,0,8");
             Report(DataDir, "Alpha_10_2012", "10/1/2012,Canada,400,2");
             string[] march = new string[16];

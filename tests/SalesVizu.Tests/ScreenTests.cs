@@ -30,7 +30,7 @@ namespace SalesVizu.Tests
             Buttons.HandleRightClick(zeta.rect.Center.X, zeta.rect.Center.Y);
             WaitForRebuild();
             Assert.Equal(new[] { true, false }, Games.Selected);
-            Assert.Equal(new[] { "1/30", "1/31", "2/1" }, Dates);
+            Assert.Equal(new[] { 1f, 0f }, Totals.ValueMSPbyGame);
 
             Click(Button(Buttons.Code.GamesAll));
             Assert.Equal(new[] { true, true }, Games.Selected);
@@ -102,6 +102,13 @@ namespace SalesVizu.Tests
             Assert.Equal(new[] { "3/7", "3/8", "3/9", "3/10", "3/11", "3/12", "10/1" }, Dates);
             Assert.True(first.rect.X < 0 && last.rect.X < 0);
 
+            // Zeta's one trial on 10/1, the last date, is all it has in the last 7 days.
+            Button<string> zeta = Button(Buttons.GameCode(0));
+            Buttons.HandleRightClick(zeta.rect.Center.X, zeta.rect.Center.Y);
+            WaitForRebuild();
+            Assert.Equal(new[] { "10/1" }, Dates);
+            Click(Button(Buttons.Code.GamesAll));
+
             Click(Button(Buttons.Code.TimeAll));
             Assert.Equal(13, Totals.AllDatesForTimeScale.Count);
         }
@@ -115,12 +122,12 @@ namespace SalesVizu.Tests
         [Fact]
         public void TotalsPanelSumsTheReportsOverTheirDays()
         {
-            // 5120 MSP, 18 sales and 49 trials over 13 days with data.
+            // 5120 MSP, 18 sales and 50 trials over 13 days with data.
             Assert.Equal(5120 * 0.008470013f, Line("Value").total, 3);
             Assert.Equal(5120 * 0.008470013f / 13, Line("Value").avgDay, 3);
             Assert.Equal((18f, 18f / 13), Line("SalesUnits"));
-            Assert.Equal((49f, 49f / 13), Line("TrialsUnits"));
-            Assert.Equal(18f / 49 * 100, Line("ConvRate").total, 3);
+            Assert.Equal((50f, 50f / 13), Line("TrialsUnits"));
+            Assert.Equal(18f / 50 * 100, Line("ConvRate").total, 3);
         }
     }
 }

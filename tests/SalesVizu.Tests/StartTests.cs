@@ -58,7 +58,7 @@ namespace SalesVizu.Tests
             Assert.Equal(new[] { 720f / 5120, 4400f / 5120 }, Totals.ValueMSPbyGame.ToArray(), (a, b) => System.Math.Abs(a - b) < 1e-4);
             foreach (var (country, msp) in new[] { ("United States", 400), ("Germany", 80), ("United Kingdom", 240), ("France", 400), ("Japan", 3200), ("Canada", 800), ("Spain", 0) })
                 Assert.Equal(msp / 5120f, Totals.ValueMSPbyCountry[ByCountry.CountryIndex(country)], 1e-4f);
-            Assert.Equal(new[] { 7f / 20, 11f / 29 }, Totals.ConvRateByGame.ToArray(), (a, b) => System.Math.Abs(a - b) < 1e-4);
+            Assert.Equal(new[] { 7f / 21, 11f / 29 }, Totals.ConvRateByGame.ToArray(), (a, b) => System.Math.Abs(a - b) < 1e-4);
             Assert.Equal("USA 7.8%", ByCountry.LabelOf(0));
             Assert.Equal("<02> 85.9%", ByGame.LabelOf(1));
         }

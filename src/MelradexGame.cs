@@ -53,7 +53,7 @@ namespace SalesVizu
 
 		public static void LaunchSystemCommand(string fileName, string arguments, bool waitForEnd, bool hideOutput)
 		{
-			Process p = new Process();
+			using Process p = new Process();
 			p.StartInfo.FileName = fileName;
 			if (arguments != null)
 				p.StartInfo.Arguments = arguments;
@@ -65,6 +65,10 @@ namespace SalesVizu
 				p.StartInfo.RedirectStandardOutput = true;
 			}
 			p.Start();
+			// The hidden output is read and dropped, so a child that prints much never blocks on
+			// a full pipe.
+			if (hideOutput)
+				p.BeginOutputReadLine();
 
 			if (waitForEnd)
 				p.WaitForExit();

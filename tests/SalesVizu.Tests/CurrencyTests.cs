@@ -1,4 +1,5 @@
 using System.Threading;
+using System.Threading.Tasks;
 using Xunit;
 using static SalesVizu.Tests.ProgramFixture;
 
@@ -13,6 +14,8 @@ namespace SalesVizu.Tests
             Assert.True(SpinWait.SpinUntil(() => Button(Buttons.Code.CurrencyPounds).rect.X > 0 && Button(Buttons.Code.CurrencyEuros).rect.X > 0, 30000));
             Assert.Equal(0.7333f, Currency.DollarsToEUR);
             Assert.Equal(0.6505f, Currency.DollarsToGBP);
+            // A fetch that prints more than a pipe holds, with its output hidden, still ends.
+            Assert.True(Task.Run(() => MelradexGame.LaunchSystemCommand("seq", "100000", true, true)).Wait(10000));
 
             Click(Button(Buttons.Code.CurrencyEuros));
             Assert.Equal("€", Currency.Symbol);

@@ -57,6 +57,8 @@ namespace SalesVizu
 
             DrawOnFrame = MelradexGame.CurrentFrame;
 
+            if (renderGraph != null)
+                renderGraph.Dispose();
             // One pixel column per date; the target is stretched to InsideRect when drawn, so many
             // dates are squeezed and few are widened.
             renderGraph = LibMelradex.NewRenderTarget(Totals.AllDatesForTimeScale.Count, InsideRect.Height);

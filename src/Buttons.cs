@@ -431,7 +431,7 @@ namespace SalesVizu
                 new Rectangle(0, 0, Edge, Buttons.Height), Color.White);
             MelradexGame.Instance.SpriteBatch.Draw(tex, new Rectangle(rect.X + Edge, rect.Y, rect.Width - Edge*2, rect.Height),
                 new Rectangle(Edge, 0, Buttons.SourceWidth - Edge*2, Buttons.Height), Color.White);
-            MelradexGame.Instance.SpriteBatch.Draw(tex, new Rectangle(rect.Right - Edge, rect.Y, Edge, Buttons.Height),
+            MelradexGame.Instance.SpriteBatch.Draw(tex, new Rectangle(rect.Right - Edge, rect.Y, Edge, rect.Height),
                 new Rectangle(Buttons.SourceWidth - Edge, 0, Edge, Buttons.Height), Color.White);
         }
     }

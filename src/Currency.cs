@@ -93,7 +93,7 @@ namespace SalesVizu
             try
             {
                 MelradexGame.LaunchSystemCommand(Settings.WgetBinary, url + " -O \"" + file + "\"", true, true);
-                var R = new StreamReader(file);
+                using var R = new StreamReader(file);
 
                 // <td class="yfnc_tabledata1"><span id="yfs_l10_usdeur=x">0.7333</span></td>
                 // <td class="yfnc_tabledata1"><span id="yfs_l10_usdgbp=x">0.6505</span></td>

@@ -196,7 +196,7 @@ namespace SalesVizu
 			ret.GameName = parts[0];
 			ret.Month = int.Parse(parts[1]);
 			ret.Year = int.Parse(parts[2].Substring(0,4));
-			S.StreamReader sr = new S.StreamReader(fileName);
+			using S.StreamReader sr = new S.StreamReader(fileName);
 			string str = sr.ReadToEnd();
 			string[] lines = str.Split('\n');
 			// Second-to-last split entry, assuming the file ends with a newline so the last entry

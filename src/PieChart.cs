@@ -71,9 +71,9 @@ namespace SalesVizu
 			}
 
 			float cumul = 0;
-			// Black separators go at each slice boundary; the one at zero is drawn first, so the
-			// last share is never needed.
-			for(int i = 1; i<data.Count; ++i)
+			// Black separators go at each slice boundary; the one at zero also closes the last
+			// slice.
+			for(int i = 1; i<=data.Count; ++i)
 			{
 				MelradexGame.Instance.SpriteBatch.Draw(Radius, origin, null, Color.Black, MathHelper.Pi * 2 * -cumul, origin, 1, SpriteEffects.None, 0);
 				cumul += data[i-1];

@@ -44,7 +44,7 @@ namespace SalesVizu
                     throw new Exception();
                 }
 
-                var R = new StreamReader(userDir + fileName);
+                using var R = new StreamReader(userDir + fileName);
                 while (!R.EndOfStream)
                 {
                     // Any value that itself contains '=' is cut at that character, and an unknown
@@ -107,8 +107,11 @@ namespace SalesVizu
                 }
                 Success = true;
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                // A failure no check above explains, such as a key without '=', gives its own reason.
+                if (ParseError == "")
+                    ParseError = e.Message;
                 widthPixels = 1900;
             }
         }

@@ -20,7 +20,7 @@ namespace SalesVizu.Tests
             Click(Button(Buttons.Code.CurrencyEuros));
             Assert.Equal("€", Currency.Symbol);
             Assert.Equal(0.008470013f * 0.7333f, Currency.MSP2Currency);
-            Buttons.Callback(Buttons.Code.CurrencyDollars);
+            OnGameThread(() => Buttons.Callback(Buttons.Code.CurrencyDollars));
             WaitForRebuild();
 
             // Without a rate its button hides again, and dollars with it when no rate is left.

@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Threading;
 using Xunit;
 
@@ -83,12 +84,29 @@ namespace SalesVizu.Tests
         public static Button<string> Button(Buttons.Code code) { return Buttons.AllStringButtons.Find(b => b.code == code); }
 
         /// <summary>
+        /// Runs the action on the game's thread between two frames, where Game1.Update passes the
+        /// mouse on, so a rebuild it starts never begins in the middle of a Draw.
+        /// </summary>
+        public static void OnGameThread(Action action)
+        {
+            typeof(Microsoft.Xna.Framework.Game).Assembly.GetType("Microsoft.Xna.Framework.Threading")
+                .GetMethod("BlockOnUIThread", BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic, new[] { typeof(Action) })
+                .Invoke(null, new object[] { action });
+        }
+
+        /// <summary>
         /// Releases the mouse at the button's centre, as Game1.Update passes a click on, and waits
         /// for the rebuild it starts.
         /// </summary>
         public static void Click<T>(Button<T> button)
         {
-            Buttons.HandleInput(button.rect.Center.X, button.rect.Center.Y, Buttons.PressOrRelease.Release);
+            OnGameThread(() => Buttons.HandleInput(button.rect.Center.X, button.rect.Center.Y, Buttons.PressOrRelease.Release));
+            WaitForRebuild();
+        }
+
+        public static void RightClick(Button<string> button)
+        {
+            OnGameThread(() => Buttons.HandleRightClick(button.rect.Center.X, button.rect.Center.Y));
             WaitForRebuild();
         }
     }

@@ -27,8 +27,7 @@ namespace SalesVizu.Tests
             Assert.Equal(11, Totals.AllDatesForTimeScale.Count);
             Assert.Equal(Color.Transparent, zeta.LabelColor);
 
-            Buttons.HandleRightClick(zeta.rect.Center.X, zeta.rect.Center.Y);
-            WaitForRebuild();
+            RightClick(zeta);
             Assert.Equal(new[] { true, false }, Games.Selected);
             Assert.Equal(new[] { 1f, 0f }, Totals.ValueMSPbyGame);
 
@@ -103,9 +102,7 @@ namespace SalesVizu.Tests
             Assert.True(first.rect.X < 0 && last.rect.X < 0);
 
             // Zeta's one trial on 10/1, the last date, is all it has in the last 7 days.
-            Button<string> zeta = Button(Buttons.GameCode(0));
-            Buttons.HandleRightClick(zeta.rect.Center.X, zeta.rect.Center.Y);
-            WaitForRebuild();
+            RightClick(Button(Buttons.GameCode(0)));
             Assert.Equal(new[] { "10/1" }, Dates);
             Click(Button(Buttons.Code.GamesAll));
 

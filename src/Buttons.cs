@@ -66,7 +66,7 @@ namespace SalesVizu
             Int32 code = (Int32)buttonCode;
 
             if (code >= GameCodeStart && code < GameCodeStart + Data.Games.Length)
-                return (Int32)(code - GameCodeStart);
+                return code - GameCodeStart;
 
             return -1;
         }

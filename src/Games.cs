@@ -44,7 +44,7 @@ namespace SalesVizu
                     temp.rect.Width = toggleAll.Width/2 ;
                     temp.State = Buttons.PressOrRelease.Press ;
                     
-            int vspacing = (int)Buttons.Height * 2 / 3 ;  // Space between each game name
+            int vspacing = Buttons.Height * 2 / 3 ;  // Space between each game name
 
             Selected = new bool[Data.Games.Length] ;
 

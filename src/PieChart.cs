@@ -31,7 +31,7 @@ namespace SalesVizu
 		{
 			// The diameter scales with the main render width less 350 pixels: at 1280 wide it is
 			// 206, width 347.
-			int diameter = (((Texture2D)Game1.RenderMain).Width - 350) * 2 / 9;
+			int diameter = (Game1.RenderMain.Width - 350) * 2 / 9;
 			int width = diameter * 27 / 16;
 			// Country charts are 10% narrower to fit their two-column labels.
 			if(label.ToLower().Contains("country"))
@@ -39,7 +39,7 @@ namespace SalesVizu
 
 			render = LibMelradex.NewRenderTarget(width, diameter);
 
-			DestRect = new Rectangle(startX, ((Texture2D)Game1.RenderMain).Height - diameter, width, diameter);
+			DestRect = new Rectangle(startX, Game1.RenderMain.Height - diameter, width, diameter);
 			origin = new Vector2(diameter / 2, diameter / 2);
 			this.label = label;
 			this.data = data;
@@ -85,7 +85,7 @@ namespace SalesVizu
 				{
 					// Game labels wrap into a new column every ten games.
 					MelradexGame.DrawStringOutlinedNotCentered(labelCB(i), 
-						new Vector2(DestRect.Width * (8.25f + (i / 10) * 2.5f - 1) / 12, DestRect.Height * (0.2f + 0.08f * (float)(i % 10 - 0.5f))),
+						new Vector2(DestRect.Width * (8.25f + (i / 10) * 2.5f - 1) / 12, DestRect.Height * (0.2f + 0.08f * (i % 10 - 0.5f))),
 						Colors.GameColor(i), 1, 1);
 				}
 				else if(label.ToLower().Contains("country"))
@@ -112,7 +112,7 @@ namespace SalesVizu
 
 		public void Draw()
 		{
-			MelradexGame.Instance.SpriteBatch.Draw((Texture2D)render, DestRect, Color.White);
+			MelradexGame.Instance.SpriteBatch.Draw(render, DestRect, Color.White);
 		}
 	}
 }

@@ -244,7 +244,7 @@ namespace SalesVizu
 
             // A percentage: 30 sales over 600 trials gives 5. With zero trials this float division
             // gives NaN or infinity.
-            ConvRate.Total = (((float)SalesUnits.Total / TrialsUnits.Total) * 100);
+            ConvRate.Total = ((SalesUnits.Total / TrialsUnits.Total) * 100);
             // Records the frame of the last rebuild.
             DataChangeFrame = MelradexGame.CurrentFrame;
         }

@@ -14,7 +14,7 @@ namespace SalesVizu
 
         public static Vector2 PointToVec2(Point v)
         {
-            return new Vector2((float) v.X, (float) v.Y);
+            return new Vector2(v.X, v.Y);
         }
 
         /// <summary>

@@ -41,8 +41,7 @@ namespace SalesVizu
                 // When every rate is at or below zero, a max of 1 keeps the division below from
                 // producing infinite or NaN heights.
                 var barMax = Totals.ConvRateByGame.Max();
-                var tooSmall = barMax <= 0.0f;
-                if (tooSmall)
+                if (barMax <= 0.0f)
                     barMax = 1.0f;
                 // Bars fill about half the width, so with 5 games and 500 pixels each bar is 50
                 // pixels wide.

@@ -109,8 +109,7 @@ namespace SalesVizu
                         line = line.Split('<')[0];
                         // The invariant culture makes sure a '.' is read as the decimal point
                         // under every system locale.
-                        var R2 = Single.Parse(line, CultureInfo.InvariantCulture);
-                        return R2;
+                        return Single.Parse(line, CultureInfo.InvariantCulture);
                     }
                 }
                 R.Close();

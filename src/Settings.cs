@@ -76,8 +76,7 @@ namespace SalesVizu
                         }
                         // The data directory must hold at least one sales file matching the
                         // pattern.
-                        var N = Directory.EnumerateFiles(DataDir, LoadSales.pattern).ToArray().Length;
-                        if (N == 0)
+                        if (Directory.EnumerateFiles(DataDir, LoadSales.pattern).ToArray().Length == 0)
                         {
                             ParseError += "no sales files matching " + LoadSales.pattern + " in " + DataDir;
                             throw new Exception();

@@ -137,8 +137,7 @@ namespace SalesVizu
                     // backwards from there if that period is empty.
                     for (int i = dateIndexMax + 1; i < LoadSales.AllDates.Count; i++)
                         {
-                        LoadSales.DateWithGames DateWithGames = LoadSales.AllDates[i];
-                        if (DateWithGames.ContainsAnySelectedGame)
+                        if (LoadSales.AllDates[i].ContainsAnySelectedGame)
                             {
                             CurrentPeriod[PeriodIndex.Value] = LoadSales.WeekMonthQuarterYear_ValuesOfDates[LoadSales.AllDates.Count - 1][PeriodIndex.Value];
                             // False makes the search in FindSuitableTimeFrame step backwards

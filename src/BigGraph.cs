@@ -41,9 +41,9 @@ namespace SalesVizu
             InsideRect = DestRect;
             InsideRect.X += leftColumn;
             InsideRect.Y += 5;
-            // Takes off the 100-pixel label column plus a 5-pixel right margin, matching the
+            // Takes off the label column plus a 5-pixel right margin, matching the
             // 5-pixel top inset.
-            InsideRect.Width -= 100 + 5;
+            InsideRect.Width -= leftColumn + 5;
             InsideRect.Height -= 10;
         }
 
@@ -84,7 +84,7 @@ namespace SalesVizu
                     if(type == Type.SalesAndUnsoldTrials)
                     {
                         //trials
-                        int valTrials = Totals.AllDatesForTimeScale[i].SalesTrialsValuesByGame[1, j];
+                        int valTrials = Totals.AllDatesForTimeScale[i].SalesTrialsValuesByGame[(int)Type.Sales, j];
                         color.A = 255;  //to hide the overlap
                         MelradexGame.Instance.SpriteBatch.Draw(MelradexGame.Instance.BlankTex, new Rectangle(i, (int)(renderGraph.Height * (1f - (height + valTrials) / (float)Totals.MaxCount[(int)type])), 1, (int)(renderGraph.Height * (float)valTrials / Totals.MaxCount[(int)type])), color);
 

@@ -71,8 +71,8 @@ namespace SalesVizu
                 for (int j = 0; j < Data.Games.Length; j++)
                 {
                     Microsoft.Xna.Framework.Color color = Colors.GameColor(j);
-                    // Half-transparent sales let the trials bar drawn over them show through where
-                    // the two overlap.
+                    // Trials are drawn half-transparent, and the opaque sales bar drawn over them
+                    // hides the overlap.
                     if(type == Type.SalesAndUnsoldTrials)
                         color.A = 128;
                     int val = Totals.AllDatesForTimeScale[i].SalesTrialsValuesByGame[(int)type, j];
@@ -83,15 +83,15 @@ namespace SalesVizu
                     int heightBump = val;
                     if(type == Type.SalesAndUnsoldTrials)
                     {
-                        //trials
-                        int valTrials = Totals.AllDatesForTimeScale[i].SalesTrialsValuesByGame[(int)Type.Sales, j];
+                        //sales
+                        int valSales = Totals.AllDatesForTimeScale[i].SalesTrialsValuesByGame[(int)Type.Sales, j];
                         color.A = 255;  //to hide the overlap
-                        MelradexGame.Instance.SpriteBatch.Draw(MelradexGame.Instance.BlankTex, new Rectangle(i, (int)(renderGraph.Height * (1f - (height + valTrials) / (float)Totals.MaxCount[(int)type])), 1, (int)(renderGraph.Height * (float)valTrials / Totals.MaxCount[(int)type])), color);
+                        MelradexGame.Instance.SpriteBatch.Draw(MelradexGame.Instance.BlankTex, new Rectangle(i, (int)(renderGraph.Height * (1f - (height + valSales) / (float)Totals.MaxCount[(int)type])), 1, (int)(renderGraph.Height * (float)valSales / Totals.MaxCount[(int)type])), color);
 
                         // The next product stacks on the taller of its sales and trials bars, so
                         // the two never push each other up.
-                        heightBump = Math.Max(val, valTrials);
-                        val = valTrials;
+                        heightBump = Math.Max(val, valSales);
+                        val = valSales;
                     }
                     height += heightBump;
                 }

@@ -352,16 +352,16 @@ namespace SalesVizu
 					// When trials for this country already exist and more arrive, the smaller
 					// count is moved from Trials to Sales at 80 per unit on whichever entry held
 					// it.
-					bool sameDay = trialsIfAny < trialsToAdd;
-					int countriesTogetherCount = sameDay ? trialsIfAny : trialsToAdd;
-					int countriesTogetherValue = countriesTogetherCount * 80;
-					(sameDay?whatIsThere:thisDay).Sales += countriesTogetherCount;
-					(sameDay?whatIsThere:thisDay).ValueMSP += countriesTogetherValue;
-					if(sameDay)
-						(sameDay?whatIsThere:thisDay).ValueMSPbyCountry[country] += countriesTogetherValue;//done after the above
-					(sameDay?whatIsThere:thisDay).Trials -= countriesTogetherCount;
-					if(sameDay)
-						(sameDay?whatIsThere:thisDay).TrialsByCountry[country] -= countriesTogetherCount;
+					bool existingIsSmaller = trialsIfAny < trialsToAdd;
+					int pairedCount = existingIsSmaller ? trialsIfAny : trialsToAdd;
+					int pairedValue = pairedCount * 80;
+					(existingIsSmaller?whatIsThere:thisDay).Sales += pairedCount;
+					(existingIsSmaller?whatIsThere:thisDay).ValueMSP += pairedValue;
+					if(existingIsSmaller)
+						whatIsThere.ValueMSPbyCountry[country] += pairedValue;//done after the above
+					(existingIsSmaller?whatIsThere:thisDay).Trials -= pairedCount;
+					if(existingIsSmaller)
+						whatIsThere.TrialsByCountry[country] -= pairedCount;
 				}
 
 				// Rows for an existing date are summed into that entry, per country as well as in

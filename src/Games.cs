@@ -23,7 +23,7 @@ namespace SalesVizu
                 longest += "X" ;
 
             Point boundingBox = Utils.Vec2ToPoint(MelradexGame.Instance.Font.MeasureString(longest)) ;
-            boundingBox.X *= 7 ;      // Make them wider than the longest stringtoberequired and allow enough space for the colored dot
+            boundingBox.X *= 7 ;      // Make them wider than the longest string and allow enough space for the colored dot
             // Integer scaling to seven sixths of the measured width. Example: 300 pixels becomes
             // 350.
             boundingBox.X /= 6 ;

@@ -346,15 +346,15 @@ namespace SalesVizu
             {
             get
                 {
-                LoadSales.DateWithGames DateWithGames = LoadSales.AllDates[dateIndexMin];
+                LoadSales.DateWithGames date = LoadSales.AllDates[dateIndexMin];
                 switch (type)
                     {
                     // Week numbers are stored from 0 and shown from 1.
                     case Type.Week: return "Week #" + (1 + LoadSales.WeekMonthQuarterYear_ValuesOfDates[dateIndexMin][0]);
-                    case Type.Month: return (LoadSales.DateWithGames.MonthString(DateWithGames.Month - 1) + " " + DateWithGames.Year);
+                    case Type.Month: return (LoadSales.DateWithGames.MonthString(date.Month - 1) + " " + date.Year);
                     // Calendar quarter from the month, e.g. month 8 gives (7 / 3) + 1 = Q3.
-                    case Type.Quarter: return ("Q" + ((DateWithGames.Month - 1) / 3 + 1) + " " + DateWithGames.Year);
-                    case Type.Year: return ("Fiscal Year " + DateWithGames.FiscalYear);
+                    case Type.Quarter: return ("Q" + ((date.Month - 1) / 3 + 1) + " " + date.Year);
+                    case Type.Year: return ("Fiscal Year " + date.FiscalYear);
                     default: return "";
                     }
                 }

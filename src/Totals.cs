@@ -170,7 +170,7 @@ namespace SalesVizu
                     // stay indexed by game. Unselected games stay 0.
                     ValueMSPbyGame.Add(0) ;
 
-                    Point convRateNumDenom = Point.Zero;   // Per-game conv rate : num (IntialsTotal) / denom (SalesTotal)
+                    Point convRateNumDenom = Point.Zero;   // Per-game conv rate : num (sales) / denom (trials)
 
                     if (Games.Selected[thisGame])
                     {

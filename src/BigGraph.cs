@@ -63,14 +63,14 @@ namespace SalesVizu
             // dates are squeezed and few are widened.
             renderGraph = LibMelradex.NewRenderTarget(Totals.AllDatesForTimeScale.Count, InsideRect.Height);
             MelradexGame.Instance.GraphicsDevice.SetRenderTarget(renderGraph);
-            MelradexGame.Instance.GraphicsDevice.Clear(Microsoft.Xna.Framework.Color.Transparent);
+            MelradexGame.Instance.GraphicsDevice.Clear(Color.Transparent);
             MelradexGame.Instance.SpriteBatch.Begin();
             for (int i = 0; i < Totals.AllDatesForTimeScale.Count; i++)
             {
                 int height = 0;
                 for (int j = 0; j < Data.Games.Length; j++)
                 {
-                    Microsoft.Xna.Framework.Color color = Colors.GameColor(j);
+                    Color color = Colors.GameColor(j);
                     // Trials are drawn half-transparent, and the opaque sales bar drawn over them
                     // hides the overlap.
                     if(type == Type.SalesAndUnsoldTrials)
@@ -99,13 +99,13 @@ namespace SalesVizu
             MelradexGame.Instance.SpriteBatch.End();
 
             MelradexGame.Instance.GraphicsDevice.SetRenderTarget(renderBox);
-            MelradexGame.Instance.GraphicsDevice.Clear(Microsoft.Xna.Framework.Color.Transparent);
+            MelradexGame.Instance.GraphicsDevice.Clear(Color.Transparent);
             // NonPremultiplied blending is needed so the half-alpha bars blend by their alpha
             // value.
             MelradexGame.Instance.SpriteBatch.Begin(
                 SpriteSortMode.Immediate, BlendState.NonPremultiplied, SamplerState.PointClamp, DepthStencilState.None, RasterizerState.CullNone);
-            MelradexGame.Instance.SpriteBatch.Draw(MelradexGame.Instance.BlankTex, InsideRect, Microsoft.Xna.Framework.Color.White);
-            MelradexGame.Instance.SpriteBatch.Draw(renderGraph, InsideRect, Microsoft.Xna.Framework.Color.White);
+            MelradexGame.Instance.SpriteBatch.Draw(MelradexGame.Instance.BlankTex, InsideRect, Color.White);
+            MelradexGame.Instance.SpriteBatch.Draw(renderGraph, InsideRect, Color.White);
 
             DrawScaleY();
 
@@ -180,7 +180,7 @@ namespace SalesVizu
 
         public static void Draw()
         {
-            MelradexGame.Instance.SpriteBatch.Draw(renderBox, DestRect, Microsoft.Xna.Framework.Color.White);
+            MelradexGame.Instance.SpriteBatch.Draw(renderBox, DestRect, Color.White);
         }
     }
 }

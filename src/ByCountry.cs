@@ -5,7 +5,7 @@ namespace SalesVizu
 {
     public class ByCountry
     {
-        private static readonly string[] Countries = new string[14] { "United States", "United Kingdom", ("Canada"), ("France"), ("Germany"), ("Italy"), ("Spain"), ("Sweden"), ("Japan"), "Singapore", "Netherlands", "Mexico", "Ireland",
+        private static readonly string[] Countries = new string[14] { "United States", "United Kingdom", "Canada", "France", "Germany", "Italy", "Spain", "Sweden", "Japan", "Singapore", "Netherlands", "Mexico", "Ireland",
                 /*14*/"Unknown" };
         public static int NbCountries { get { return Countries.Length; } }
         public static int CountryIndex(string name)

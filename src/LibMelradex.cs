@@ -63,7 +63,7 @@ namespace SalesVizu
         /// crashlog.txt in TMP, which is then opened with its associated program. With a debugger, Run
         /// is unguarded so it stops where the fault starts.
         /// </summary>
-        public static void CrashCatcher(Microsoft.Xna.Framework.Game game)
+        public static void CrashCatcher(Game game)
         {
             // if you are running with a debugger attached you want it to fail so you can track the root cause
             if (System.Diagnostics.Debugger.IsAttached == false)

@@ -147,7 +147,7 @@ namespace SalesVizu
 		private static void MoveNewFiles()
 		{
 			try{
-				foreach(string f in Enumerable.ToList<string>(S.Directory.EnumerateFiles(Settings.IncomingDir, pattern)))
+				foreach(string f in S.Directory.EnumerateFiles(Settings.IncomingDir, pattern).ToList())
 				{
 					string destpath=S.Path.Combine(Settings.DataDir, S.Path.GetFileName(f));
 					// Overwrites any file of the same name in the data folder, then removes the
@@ -165,7 +165,7 @@ namespace SalesVizu
 		private static void BuildGameList()
 		{
 			List<GameWithDate> earliestFiles = new List<GameWithDate>();
-			List<string> toReadFiles = Enumerable.ToList<string>(S.Directory.EnumerateFiles(Settings.DataDir, pattern));
+			List<string> toReadFiles = S.Directory.EnumerateFiles(Settings.DataDir, pattern).ToList();
 			foreach(string f in toReadFiles)
 				CheckIfEarliest(ParseFileName(f), earliestFiles);
 
@@ -235,7 +235,7 @@ namespace SalesVizu
 		{
 			Data.SalesByGame = new List<DailySales>[Data.Games.Length];
 
-			List<string> srcDataFiles = Enumerable.ToList<string>(S.Directory.EnumerateFiles(Settings.DataDir, pattern));
+			List<string> srcDataFiles = S.Directory.EnumerateFiles(Settings.DataDir, pattern).ToList();
 			foreach(string file in srcDataFiles)
 			{
 				GameWithDate gameDate = ParseFileName(file);

@@ -300,7 +300,7 @@ namespace SalesVizu
             return false;
             }
 
-        private static System.Nullable<bool> SearchTimeScaleSens = null;
+        private static bool? SearchTimeScaleSens = null;
 
         static int EarliestDateAfter(int start)
             {

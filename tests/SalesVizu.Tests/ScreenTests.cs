@@ -7,7 +7,7 @@ using static SalesVizu.Tests.ProgramFixture;
 namespace SalesVizu.Tests
 {
     /// <summary>
-    /// Each job is reached the way a click reaches it; every test leaves all games, all dates,
+    /// Each view is reached the way a click reaches it; every test leaves all games, all dates,
     /// the value graph and dollars selected, as the program starts.
     /// </summary>
     [Collection("Program")]
